@@ -1,6 +1,7 @@
 namespace Client.Service.FeedbackExplorer.Tests
 {
 	using System.Collections.Generic;
+	using System.Linq;
 	using System.Xml;
 
 	using Xunit;
@@ -18,25 +19,48 @@ namespace Client.Service.FeedbackExplorer.Tests
 		[Fact]
 		public void PostedCommentIsPendingUntilAccepted()
 		{
-			UserProfile profile = new UserProfile();
-			profile.Guid = "guid-reader";
-			profile.UserName = "reader";
-			profile.WriteToRegistry();
+			new UserProfile { Guid = "guid-reader", UserName = "reader" }.WriteToRegistry();
 
-			Assert.Null(FeedbackServerFixture.Run(new AddTopicCommentCustomBackgroundWorker(mServer.Context, mServer.Url,
-				"Topics/Pending.htm", "Pending", "Needs a review", "ignored", null)));
+			Post("Topics/Pending.htm", "Needs a review");
 
-			GetPendingCommentsCustomBackgroundWorker pending = new GetPendingCommentsCustomBackgroundWorker(mServer.Context, mServer.Url, "KEY1");
-			Assert.Null(FeedbackServerFixture.Run(pending));
-			XmlElement comment = (XmlElement)pending.Document.SelectSingleNode("//Comment[@TopicID='Topics/Pending.htm']");
+			XmlDocument pending = FeedbackServerFixture.Ok(new GetPendingCommentsCustomBackgroundWorker(mServer.Context, mServer.Url, "KEY1")).Document;
+			XmlElement comment = (XmlElement)pending.SelectSingleNode("/Comments/Comment[@TopicID='Topics/Pending.htm']");
 			Assert.Equal("reader", comment.GetAttribute("UserName"));
 
-			Assert.Null(FeedbackServerFixture.Run(new SetCommentStatusCustomBackgroundWorker(mServer.Context, mServer.Url, "KEY1",
-				new List<string> { comment.GetAttribute("CommentID") }, Comment.CommentStatus.Accepted)));
+			FeedbackServerFixture.Ok(new SetCommentStatusCustomBackgroundWorker(mServer.Context, mServer.Url, "KEY1",
+				new List<string> { comment.GetAttribute("CommentID") }, Comment.CommentStatus.Accepted));
 
-			pending = new GetPendingCommentsCustomBackgroundWorker(mServer.Context, mServer.Url, "KEY1");
-			Assert.Null(FeedbackServerFixture.Run(pending));
-			Assert.Null(pending.Document.SelectSingleNode("//Comment[@TopicID='Topics/Pending.htm']"));
+			pending = FeedbackServerFixture.Ok(new GetPendingCommentsCustomBackgroundWorker(mServer.Context, mServer.Url, "KEY1")).Document;
+			Assert.Null(pending.SelectSingleNode("/Comments/Comment[@TopicID='Topics/Pending.htm']"));
+		}
+
+		[Fact]
+		public void CommentsReadByTopicRecentAndPath()
+		{
+			new UserProfile { Guid = "guid-writer", UserName = "writer" }.WriteToRegistry();
+			Post("Topics/Read.htm", "First");
+			Post("Topics/Read.htm", "Second");
+
+			// The asker sees its own comments while they wait for review.
+			XmlDocument topic = FeedbackServerFixture.Ok(new GetTopicCommentsCustomBackgroundWorker(mServer.Context, mServer.Url, "Topics/Read.htm")).Document;
+			Assert.Equal(2, topic.SelectNodes("/Comments/Comment[@UserName='writer']").Count);
+			XmlDocument recent = FeedbackServerFixture.Ok(new GetRecentCommentsCustomBackgroundWorker(mServer.Context, mServer.Url, "KEY1")).Document;
+			Assert.Equal(2, recent.SelectNodes("/Comments/Comment[@TopicID='Topics/Read.htm']").Count);
+			XmlDocument all = FeedbackServerFixture.Ok(new GetAllTopicCommentsCustomBackgroundWorker(mServer.Context, mServer.Url, "KEY1", "Topics/Read.htm")).Document;
+			Assert.Equal(new[] { "First", "Second" }, all.SelectNodes("/Comments/Comment/@Comment").Cast<XmlNode>().Select(n => n.Value));
+		}
+
+		[Fact]
+		public void StatusNamesAndChoices()
+		{
+			Assert.Equal("Pending Review", Comment.GetStatusName(Comment.CommentStatus.NeedsReview));
+			Assert.Null(Comment.GetStatusName(Comment.CommentStatus.Discard));
+			Assert.Equal(new[] { "Accepted", "Pending Review", "Hidden" }, Comment.GetStatusDialogItems().Select(i => i.Name));
+		}
+
+		private void Post(string topic, string text)
+		{
+			FeedbackServerFixture.Ok(new AddTopicCommentCustomBackgroundWorker(mServer.Context, mServer.Url, topic, "Subject", text, "ignored", null));
 		}
 	}
 }

@@ -62,6 +62,13 @@ namespace Client.Service.FeedbackExplorer.Tests
 			return error;
 		}
 
+		/// <summary>Runs the worker, which must complete with no error, and gives it back.</summary>
+		public static T Ok<T>(T worker) where T : BackgroundWorker
+		{
+			Assert.Null(Run(worker));
+			return worker;
+		}
+
 		public void Dispose()
 		{
 			mServer.Kill();
