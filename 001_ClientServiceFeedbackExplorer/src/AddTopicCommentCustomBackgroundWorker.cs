@@ -48,7 +48,9 @@ namespace Client.Service.FeedbackExplorer
                     userName = userProfile.UserName;
                 }
 
-                mSendingProxy.TryAddComment(mTopicId, userProfile.Guid, userName, mSubject, mComment, mParentCommentID);
+                // TryAddComment answers "error:" rather than throwing.
+                if (mSendingProxy.TryAddComment(mTopicId, userProfile.Guid, userName, mSubject, mComment, mParentCommentID).StartsWith("error:"))
+                    throw new Exception();
             }
             catch (Exception)
             {

@@ -32,6 +32,10 @@ namespace Client.Service.FeedbackExplorer.Tests
 
 			pending = FeedbackServerFixture.Ok(new GetPendingCommentsCustomBackgroundWorker(mServer.Context, mServer.Url, "KEY1")).Document;
 			Assert.Null(pending.SelectSingleNode("/Comments/Comment[@TopicID='Topics/Pending.htm']"));
+
+			// A post that the service never gets fails with the worker's message.
+			Assert.Equal("The Feedback key is invalid or has expired.", FeedbackServerFixture.Run(new AddTopicCommentCustomBackgroundWorker(mServer.Context,
+				FeedbackExplorerFile.CreateFeedbackExplorerRoot("127.0.0.1:1"), "Topics/Pending.htm", "Subject", "Lost", "reader", null)).Message);
 		}
 
 		[Fact]
