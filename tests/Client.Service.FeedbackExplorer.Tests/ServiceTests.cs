@@ -103,7 +103,7 @@ namespace Client.Service.FeedbackExplorer.Tests
 		}
 
 		[Fact]
-		public void ServerChecks()
+		public async Task ServerChecks()
 		{
 			ServiceClient client = new ServiceClient(mServer.Url.ToString());
 			client.Ping();
@@ -137,10 +137,10 @@ namespace Client.Service.FeedbackExplorer.Tests
 				}
 			});
 			client.SendTestEmail("KEY1", "127.0.0.1:" + ((IPEndPoint)smtp.LocalEndpoint).Port, "admin", "secret", "admin@example.test");
-			Assert.True(received.Wait(30000));
+			string mail = await received;
 			smtp.Stop();
-			Assert.Contains("RCPT TO:<admin@example.test>", received.Result);
-			Assert.Contains("KEY1", received.Result);
+			Assert.Contains("RCPT TO:<admin@example.test>", mail);
+			Assert.Contains("KEY1", mail);
 
 			Assert.StartsWith("error:", new ServiceClient("http://127.0.0.1:1/Service.FeedbackExplorer/Service.asmx").TryCheckUserStatus("g"));
 		}
