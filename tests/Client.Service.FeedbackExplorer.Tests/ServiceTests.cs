@@ -137,10 +137,10 @@ namespace Client.Service.FeedbackExplorer.Tests
 				}
 			});
 			client.SendTestEmail("KEY1", "127.0.0.1:" + ((IPEndPoint)smtp.LocalEndpoint).Port, "admin", "secret", "admin@example.test");
-			string mail = await received;
+			string sent = await received;
 			smtp.Stop();
-			Assert.Contains("RCPT TO:<admin@example.test>", mail);
-			Assert.Contains("KEY1", mail);
+			Assert.Contains("RCPT TO:<admin@example.test>", sent);
+			Assert.Contains("KEY1", sent);
 
 			Assert.StartsWith("error:", new ServiceClient("http://127.0.0.1:1/Service.FeedbackExplorer/Service.asmx").TryCheckUserStatus("g"));
 		}
