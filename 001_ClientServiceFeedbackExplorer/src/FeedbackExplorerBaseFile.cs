@@ -34,8 +34,8 @@ namespace Client.Service.FeedbackExplorer
         }
 
         /// <summary>
-        /// An explicit root set here takes precedence; otherwise the document element is used, and
-        /// the result is null with no document.
+        /// An explicit root set here takes precedence until a document is loaded; otherwise the
+        /// document element is used, and the result is null with no document.
         /// </summary>
         public XmlNode Root
         {
@@ -73,6 +73,7 @@ namespace Client.Service.FeedbackExplorer
 			// no file location.
 			mSourceUrl = new Url(doc.BaseURI);
             mDocument = doc;
+            mRoot = null;
             // Clear runs before Cache so subclasses rebuild their cached state from the new
             // document.
             Clear();

@@ -37,6 +37,8 @@ namespace Client.Service.FeedbackExplorer.Tests
 			loaded.ReplaceRootContent("<FeedbackExplorerFile LiveHelpKey='KEY3'/>");
 			Assert.Equal("KEY3", loaded.LiveHelpKey);
 			Assert.Equal("KEY3", loaded.Document.DocumentElement.GetAttribute("LiveHelpKey"));
+			loaded.Load(new Url(path));
+			Assert.Equal("KEY1", loaded.LiveHelpKey);
 		}
 
 		[Fact]
