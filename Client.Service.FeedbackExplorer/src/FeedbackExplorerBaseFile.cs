@@ -172,8 +172,6 @@ namespace Client.Service.FeedbackExplorer
 
         public virtual object GetDefaultValue(PropertyPath path, object defValue)
         {
-            XmlNode root = Root;
-
             string pfs = path.TryGetAt(0);
             // Only the attribute forms use defaults; "pattribute" is not listed here and so always
             // gets defValue.

@@ -259,11 +259,10 @@ namespace Client.Service.FeedbackExplorer
                 {
                     // The value name joins key and server with an underscore; a null key or server
                     // just adds nothing on that side of it.
-                    string pathKey = keysReg.GetAttributeString(key + "_" + server);
-                    if (pathKey == null)
+                    string pathStr = keysReg.GetAttributeString(key + "_" + server);
+                    if (pathStr == null)
                         return null;
-                    var pathStr = new Url(pathKey);
-                    return pathStr;
+                    return new Url(pathStr);
                 }
             }
         }
