@@ -36,7 +36,7 @@ namespace Client.Service.FeedbackExplorer
         {
             try
             {
-                ServiceClient mSendingProxy = new ServiceClient(Url.ToString());
+                ServiceClient sendingProxy = new ServiceClient(Url.ToString());
                 UserProfile userProfile = new UserProfile();
                 userProfile.LoadFromRegistry();
 
@@ -49,7 +49,7 @@ namespace Client.Service.FeedbackExplorer
                 }
 
                 // TryAddComment answers "error:" rather than throwing.
-                if (mSendingProxy.TryAddComment(mTopicId, userProfile.Guid, userName, mSubject, mComment, mParentCommentID).StartsWith("error:"))
+                if (sendingProxy.TryAddComment(mTopicId, userProfile.Guid, userName, mSubject, mComment, mParentCommentID).StartsWith("error:"))
                     throw new Exception();
             }
             catch (Exception)

@@ -30,10 +30,10 @@ namespace Client.Service.FeedbackExplorer
         {
             try
             {
-                ServiceClient mSendingProxy = new ServiceClient(Url.ToString());
+                ServiceClient sendingProxy = new ServiceClient(Url.ToString());
                 // The document is sent as it was handed to the constructor, so later edits to it
                 // before the work runs also get sent.
-                mSendingProxy.ConfigureTarget(mLiveHelpKey, mDocument);
+                sendingProxy.ConfigureTarget(mLiveHelpKey, mDocument);
             }
             catch (Exception)
             {
@@ -63,8 +63,8 @@ namespace Client.Service.FeedbackExplorer
         {
             try
             {
-                ServiceClient mSendingProxy = new ServiceClient(Url.ToString());
-                mSendingProxy.ClearData(mLiveHelpKey);
+                ServiceClient sendingProxy = new ServiceClient(Url.ToString());
+                sendingProxy.ClearData(mLiveHelpKey);
             }
             catch (Exception)
             {
@@ -98,10 +98,10 @@ namespace Client.Service.FeedbackExplorer
         {
             try
             {
-                ServiceClient mSendingProxy = new ServiceClient(Url.ToString());
+                ServiceClient sendingProxy = new ServiceClient(Url.ToString());
                 // The flag stays false if the call throws, because the field is only assigned on
                 // success.
-                mAnonymousEnabled = mSendingProxy.GetAnonymousEnabled(mPid);
+                mAnonymousEnabled = sendingProxy.GetAnonymousEnabled(mPid);
             }
             catch (Exception)
             {
@@ -130,8 +130,8 @@ namespace Client.Service.FeedbackExplorer
         {
             try
             {
-                ServiceClient mSendingProxy = new ServiceClient(Url.ToString());
-                mSendingProxy.SetSynonymsFile(mLiveHelpKey, Document);
+                ServiceClient sendingProxy = new ServiceClient(Url.ToString());
+                sendingProxy.SetSynonymsFile(mLiveHelpKey, Document);
             }
             catch (Exception)
             {
@@ -161,10 +161,10 @@ namespace Client.Service.FeedbackExplorer
         {
             try
             {
-                ServiceClient mSendingProxy = new ServiceClient(Url.ToString());
+                ServiceClient sendingProxy = new ServiceClient(Url.ToString());
                 // The result replaces Document, so callers read the synonyms from there once the
                 // work has completed.
-                Document = mSendingProxy.GetSynonymsFile(mPid, mUpdatedSince);
+                Document = sendingProxy.GetSynonymsFile(mPid, mUpdatedSince);
             }
             catch (Exception)
             {
@@ -192,8 +192,8 @@ namespace Client.Service.FeedbackExplorer
         {
             try
             {
-                ServiceClient mSendingProxy = new ServiceClient(Url.ToString());
-                Document = mSendingProxy.GetTarget(mLiveHelpKey);
+                ServiceClient sendingProxy = new ServiceClient(Url.ToString());
+                Document = sendingProxy.GetTarget(mLiveHelpKey);
             }
             catch (Exception)
             {
@@ -221,8 +221,8 @@ namespace Client.Service.FeedbackExplorer
         {
             try
             {
-                ServiceClient mSendingProxy = new ServiceClient(Url.ToString());
-                Document = mSendingProxy.GetPendingComments(mLiveHelpKey);
+                ServiceClient sendingProxy = new ServiceClient(Url.ToString());
+                Document = sendingProxy.GetPendingComments(mLiveHelpKey);
             }
             catch (Exception)
             {
@@ -250,8 +250,8 @@ namespace Client.Service.FeedbackExplorer
         {
             try
             {
-                ServiceClient mSendingProxy = new ServiceClient(Url.ToString());
-                Document = mSendingProxy.GetRegisteredUsers(mLiveHelpKey);
+                ServiceClient sendingProxy = new ServiceClient(Url.ToString());
+                Document = sendingProxy.GetRegisteredUsers(mLiveHelpKey);
             }
             catch (Exception)
             {
@@ -286,10 +286,10 @@ namespace Client.Service.FeedbackExplorer
         {
             try
             {
-                ServiceClient mSendingProxy = new ServiceClient(Url.ToString());
+                ServiceClient sendingProxy = new ServiceClient(Url.ToString());
                 // Both limits are passed to the service unchecked, so a zero or negative count
                 // goes through unchanged.
-                Document = mSendingProxy.GetSearchQueries(mLiveHelpKey, mOldest, mNumResults);
+                Document = sendingProxy.GetSearchQueries(mLiveHelpKey, mOldest, mNumResults);
             }
             catch (Exception)
             {

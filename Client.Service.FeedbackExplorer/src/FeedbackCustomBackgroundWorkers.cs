@@ -29,11 +29,11 @@ namespace Client.Service.FeedbackExplorer
         {
             try
             {
-                ServiceClient mSendingProxy = new ServiceClient(Url.ToString());
+                ServiceClient sendingProxy = new ServiceClient(Url.ToString());
                 UserProfile userProfile = new UserProfile();
                 userProfile.LoadFromRegistry();
                 // The Guid and user name go as read from the registry, even when they are null.
-                Document = mSendingProxy.GetTopicComments(mTopicId, userProfile.Guid, userProfile.UserName);
+                Document = sendingProxy.GetTopicComments(mTopicId, userProfile.Guid, userProfile.UserName);
             }
             catch (Exception)
             {
@@ -76,8 +76,8 @@ namespace Client.Service.FeedbackExplorer
         {
             try
             {
-                ServiceClient mSendingProxy = new ServiceClient(Url.ToString());
-                Document = mSendingProxy.GetAverageRating(mTopicID);
+                ServiceClient sendingProxy = new ServiceClient(Url.ToString());
+                Document = sendingProxy.GetAverageRating(mTopicID);
                 // A missing attribute gives -1, so -1 means no value and cannot be an average; a
                 // missing root element throws and gives the key message.
                 mRating = XmlNodeWrapper.GetAttributeDouble(Document.DocumentElement, "AverageRating", -1);
@@ -119,8 +119,8 @@ namespace Client.Service.FeedbackExplorer
         {
             try
             {
-                ServiceClient mSendingProxy = new ServiceClient(Url.ToString());
-                mSendingProxy.LogSearch(mPid, mUserGuid, mSearchType, mResultCount, mLanguage, mQuery);
+                ServiceClient sendingProxy = new ServiceClient(Url.ToString());
+                sendingProxy.LogSearch(mPid, mUserGuid, mSearchType, mResultCount, mLanguage, mQuery);
             }
             catch (Exception)
             {
@@ -154,8 +154,8 @@ namespace Client.Service.FeedbackExplorer
         {
             try
             {
-                ServiceClient mSendingProxy = new ServiceClient(Url.ToString());
-                mSendingProxy.LogTopic(mTopicId, mEventType);
+                ServiceClient sendingProxy = new ServiceClient(Url.ToString());
+                sendingProxy.LogTopic(mTopicId, mEventType);
             }
             catch (Exception)
             {
@@ -183,13 +183,13 @@ namespace Client.Service.FeedbackExplorer
         {
             try
             {
-                ServiceClient mSendingProxy = new ServiceClient(Url.ToString());
+                ServiceClient sendingProxy = new ServiceClient(Url.ToString());
                 UserProfile userProfile = new UserProfile();
                 userProfile.LoadFromRegistry();
 
                 // The window is the last 20 hours of local time; at 14:00 it starts at 18:00 the
                 // day before.
-                Document = mSendingProxy.GetRecentComments(mProjectId, userProfile.Guid, userProfile.UserName, DateTime.Now.AddHours(-20));
+                Document = sendingProxy.GetRecentComments(mProjectId, userProfile.Guid, userProfile.UserName, DateTime.Now.AddHours(-20));
             }
             catch (Exception)
             {
@@ -217,8 +217,8 @@ namespace Client.Service.FeedbackExplorer
         {
             try
             {
-                ServiceClient mSendingProxy = new ServiceClient(Url.ToString());
-                Document = mSendingProxy.GetTopicRatings(mTopic);
+                ServiceClient sendingProxy = new ServiceClient(Url.ToString());
+                Document = sendingProxy.GetTopicRatings(mTopic);
             }
             catch (Exception)
             {
@@ -248,8 +248,8 @@ namespace Client.Service.FeedbackExplorer
         {
             try
             {
-                ServiceClient mSendingProxy = new ServiceClient(Url.ToString());
-                Document = mSendingProxy.GetAllTopicComments(mLiveHelpKey, mTopicPath);
+                ServiceClient sendingProxy = new ServiceClient(Url.ToString());
+                Document = sendingProxy.GetAllTopicComments(mLiveHelpKey, mTopicPath);
             }
             catch (Exception)
             {
@@ -277,8 +277,8 @@ namespace Client.Service.FeedbackExplorer
         {
             try
             {
-                ServiceClient mSendingProxy = new ServiceClient(Url.ToString());
-                Document = mSendingProxy.GetTopics(mLiveHelpKey);
+                ServiceClient sendingProxy = new ServiceClient(Url.ToString());
+                Document = sendingProxy.GetTopics(mLiveHelpKey);
             }
             catch (Exception)
             {
@@ -293,15 +293,15 @@ namespace Client.Service.FeedbackExplorer
 	/// </summary>
 	public class SubmitRatingCustomBackgroundWorker : CustomBackgroundWorker
     {
-        private IUrl mWork;
+        private IUrl mUrl;
 		private int mRating;
 		private string mTopicID;
 		private string mComment;
 
-		public SubmitRatingCustomBackgroundWorker(ExecContext exe, IUrl work, string topicID, int rating,
+		public SubmitRatingCustomBackgroundWorker(ExecContext exe, IUrl url, string topicID, int rating,
 			string comment) : base(exe)
 		{
-			mWork = work;
+			mUrl = url;
 			mTopicID = topicID;
 			mRating = rating;
 			mComment = comment;
@@ -315,8 +315,8 @@ namespace Client.Service.FeedbackExplorer
 		{
 			try
 			{
-                ServiceClient mSendingProxy = new ServiceClient(mWork.ToString());
-				mSendingProxy.SubmitRating(mTopicID, mRating, mComment);
+                ServiceClient sendingProxy = new ServiceClient(mUrl.ToString());
+				sendingProxy.SubmitRating(mTopicID, mRating, mComment);
 			}
 			catch (Exception)
 			{

@@ -33,10 +33,10 @@ namespace Client.Service.FeedbackExplorer
         {
             try
             {
-                ServiceClient mSendingProxy = new ServiceClient(Url.ToString());
+                ServiceClient sendingProxy = new ServiceClient(Url.ToString());
                 // The list is copied when the work runs, so changes made to it before then are
                 // included; a null list throws and shows up as the key message.
-                mSendingProxy.SetCommentStatus(mLiveHelpKey, mCommentIDs.ToArray() , mStatus);
+                sendingProxy.SetCommentStatus(mLiveHelpKey, mCommentIDs.ToArray() , mStatus);
             }
             catch (Exception)
             {
