@@ -160,10 +160,10 @@ namespace Client.Service.FeedbackExplorer
 			return doc;
 		}
 
-		public XmlDocument GetRecentComments(string tid, string userGuid,string userName, DateTime oldestComment)
+		public XmlDocument GetRecentComments(string pid, string userGuid,string userName, DateTime oldestComment)
 		{
 			XmlDocument doc = new XmlDocument();
-			doc.InnerXml = mService.GetRecentComments(tid, userGuid, userName, oldestComment).OuterXml;
+			doc.InnerXml = mService.GetRecentComments(pid, userGuid, userName, oldestComment).OuterXml;
 			return doc;
 		}
 
